@@ -5,6 +5,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Math_Keyboard.AdMobView), typeof(AdMobRenderer))]
+
 namespace Math_Keyboard.Droid
 {
     public class AdMobRenderer : ViewRenderer<AdMobView, Android.Views.View>

@@ -11,9 +11,7 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Java.Lang;
 using Java.Security;
-using Java.Security.Cert;
 using Java.Security.Spec;
-using Java.Security.Interfaces;
 using Math_Keyboard.Public;
 using System;
 using System.Collections.Generic;
@@ -87,7 +85,13 @@ namespace Math_Keyboard.Droid
             AdditionalCharacters["Greek"] = string.Concat(Enumerable.Range(913, 17).Concat(Enumerable.Range(931, 7)).Concat(Enumerable.Range(945, 25)).Select(c => $"{(char)c}"));
         }
 
-        readonly Dictionary<string, (Func<int> Layout, IEnumerable<Keyname> MoreKeys)> keyboardLayouts = new();
+        readonly Dictionary<string, (Func<int> Layout, IEnumerable<Keyname> MoreKeys)> keyboardLayouts = new()
+        {
+            ["Criteri-R"] = (() => Resource.Xml.keys_layout_14, Keyname.BasicKeynames),
+            ["User"] = (() => UserKeyWidth switch { 1 => Resource.Xml.keys_layout_1, 3 => Resource.Xml.keys_layout_3, 6 => Resource.Xml.keys_layout_6, _ => Resource.Xml.keys_layout_2 }, UserKeynames),
+            ["Alphabets"] = (() => Resource.Xml.keys_layout_26, Enumerable.Range('A', 26).Concat(Enumerable.Range('a', 26)).Select(c => new Keyname($"{(char)c}", ""))),
+            ["General"] = (() => Resource.Xml.keys_layout_25, Enumerable.Range(33, 94).Where(c => !char.IsLetterOrDigit((char)c)).Select(c => new Keyname($"{(char)c}", ""))),
+        };
         readonly List<string> shiftVariants = new() { "()", "{}", "[]", "⌈⌉", "⌊⌋", "°′″‴⁗" };
         KeyboardView? keyboardView;
         IList<Keyboard.Key>? keyboardKeys, mutableKeys;

@@ -45,7 +45,7 @@ namespace Math_Keyboard.Droid
                 var data = inMessage.Data.GetStringArray("Payload");
                 switch ((MathIpcCommand)inMessage.What)
                 {
-                    case MathIpcCommand.ACTION_GET_MY_VERSION:
+                    case MathIpcCommand.GetVersion:
                         var msg = Message.Obtain(null, inMessage.What);
                         msg.Data = new Bundle();
                         msg.Data.PutStringArray("Payload", new String[] { AppInfo.VersionString, AppInfo.BuildString });
@@ -55,11 +55,11 @@ namespace Math_Keyboard.Droid
                         }
                         catch { }
                         break;
-                    case MathIpcCommand.ACTION_RESET_KEYNAMES_LOCAL:
+                    case MathIpcCommand.ClearExtendedKeynames:
                         MathImeService.ExtendedKeynames.Clear();
                         break;
-                    case MathIpcCommand.ACTION_ADD_KEYNAMES_LOCAL:
-                    case MathIpcCommand.ACTION_RESET_KEYNAMES_LOCAL_AND_ADD:
+                    case MathIpcCommand.AddKeyNames:
+                    case MathIpcCommand.AddKeyTexts:
                         if (data != null)
                         {
                             for (int i = 0; i + 1 < data.Length; i += 2)

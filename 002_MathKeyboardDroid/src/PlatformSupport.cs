@@ -9,6 +9,8 @@ using System.Collections.ObjectModel;
 using Math_Keyboard.Public;
 using Android.BillingClient.Api;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Math_Keyboard.Droid.PlatformSupport))]
+
 namespace Math_Keyboard.Droid {
     public class PlatformSupport : IPlatformSupport {
         /// <summary>
