@@ -20,7 +20,7 @@ namespace Xamarin.Essentials
         public static string AppDataDirectory
         {
             get => Directory.CreateDirectory(appDataDirectory ??= Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Phone.Package, "files")).FullName;
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), Phone.Package, "files")).FullName;
             set => appDataDirectory = value;
         }
     }

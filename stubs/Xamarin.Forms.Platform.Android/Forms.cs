@@ -94,9 +94,12 @@ namespace Xamarin.Forms.Platform.Android
 
         void Render(Element element)
         {
-            var type = element is VisualElement view && Platform.GetRenderer(view) is null ? Registrar.Registered.GetHandlerType(element.GetType()) : null;
-            if (type is not null && typeof(IVisualElementRenderer).IsAssignableFrom(type))
-                Platform.SetRenderer((VisualElement)element, (IVisualElementRenderer)Activator.CreateInstance(type, this));
+            if (element is VisualElement view && !view.IsPlatformEnabled)
+            {
+                view.IsPlatformEnabled = true;
+                var renderer = Registrar.Registered.GetHandlerType(view.GetType());
+                if (renderer is not null) Platform.SetRenderer(view, (IVisualElementRenderer)Activator.CreateInstance(renderer, this));
+            }
             foreach (var child in ((IElementController)element).LogicalChildren) Render(child);
         }
 
