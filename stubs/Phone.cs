@@ -10,7 +10,6 @@ using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.InputMethodServices;
-using Android.OS;
 using Android.Views;
 using Android.Views.InputMethods;
 using Java.Lang;

@@ -2,9 +2,7 @@
 // (appearing and disappearing as Android's renderers send them, alerts answered as the phone says),
 // renderers for the views that export one.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -77,7 +75,7 @@ namespace Xamarin.Forms.Platform.Android
             });
             if (application.MainPage is NavigationPage navigation)
             {
-                navigation.Pushed += (s, e) => Show(navigation.Navigation.NavigationStack.Reverse().Skip(1).First(), e.Page);
+                navigation.Pushed += (s, e) => Show(navigation.Navigation.NavigationStack[^2], e.Page);
                 navigation.Popped += (s, e) => Show(e.Page, navigation.CurrentPage);
             }
             Show(null, application.MainPage);
