@@ -89,9 +89,9 @@ namespace Android.BillingClient.Api
 
         public sealed class Product : Java.Lang.Object
         {
-            internal string ProductType, ProductId;
+            internal string ProductId;
             public static Product NewBuilder() => new();
-            public Product SetProductType(string productType) { ProductType = productType; return this; }
+            public Product SetProductType(string productType) => this;
             public Product SetProductId(string productId) { ProductId = productId; return this; }
             public Product Build() => this;
         }
@@ -99,16 +99,14 @@ namespace Android.BillingClient.Api
 
     public sealed class BillingFlowParams : Java.Lang.Object
     {
-        internal IList<ProductDetailsParams> ProductDetailsParamsList;
         public static BillingFlowParams NewBuilder() => new();
-        public BillingFlowParams SetProductDetailsParamsList(IList<ProductDetailsParams> list) { ProductDetailsParamsList = list; return this; }
+        public BillingFlowParams SetProductDetailsParamsList(IList<ProductDetailsParams> list) => this;
         public BillingFlowParams Build() => this;
 
         public sealed class ProductDetailsParams : Java.Lang.Object
         {
-            internal ProductDetails ProductDetails;
             public static ProductDetailsParams NewBuilder() => new();
-            public ProductDetailsParams SetProductDetails(ProductDetails productDetails) { ProductDetails = productDetails; return this; }
+            public ProductDetailsParams SetProductDetails(ProductDetails productDetails) => this;
             public ProductDetailsParams Build() => this;
         }
     }
