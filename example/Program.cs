@@ -1,6 +1,6 @@
 // The start: does the phone's part. It launches the app and prints its pages and the keys its list
-// shows, then opens the keyboard on a text field of another app, taps each label given and prints
-// the field's text.
+// shows, then opens the keyboard on a text field of another app, taps each label given (long:LABEL
+// is a long press) and prints the field's text.
 using System;
 using System.Collections;
 using System.Linq;
@@ -17,5 +17,6 @@ foreach (Keyname key in (IEnumerable)((ListView)((ContentPage)stack[0]).Content)
 
 var field = Phone.OpenField("com.example.notes");
 foreach (var label in args)
-    if (!Phone.Tap(label)) Console.WriteLine($"No key {label} on the keyboard: skipped");
+    if (!(label.StartsWith("long:") ? Phone.LongPress(label[5..]) : Phone.Tap(label)))
+        Console.WriteLine($"No key {label} on the keyboard: skipped");
 Console.WriteLine($"Field: {field.Text}");

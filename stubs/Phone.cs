@@ -45,6 +45,7 @@ public static class Phone
 
     static Activity Launch(Type type)
     {
+        Console.WriteLine($"Launched {type.Name}");
         Activity = (Activity)Activator.CreateInstance(type);
         Activity.OnCreate(null);
         return Activity;
