@@ -36,6 +36,10 @@ public class AppTests : PhoneTest, IDisposable
         Navigation.PopAsync();
     }
 
+    static void Toolbar(string text) => ((IMenuItemController)Navigation.RootPage.ToolbarItems.Single(item => item.Text == text)).Activate();
+
+    static RadioButton Radio(string value) => Find<RadioButton>(Top, radio => $"{radio.Value}" == value);
+
     static MenuItem ContextAction(int row, string text) =>
         ((TextCell)KeyList.TemplatedItems[row]).ContextActions.Single(item => item.Text == text);
 
@@ -50,7 +54,7 @@ public class AppTests : PhoneTest, IDisposable
     public void AddedKeyIsSavedAndShownOnTheUserLayout()
     {
         Navigation.PopAsync();
-        ((IMenuItemController)Navigation.RootPage.ToolbarItems.Single(item => item.Text == "Add")).Activate();
+        Toolbar("Add");
         Assert.Equal("", Find<Entry>(Top, _ => true).Text);
         Edit("tanh", "tanh(");
 
@@ -59,7 +63,7 @@ public class AppTests : PhoneTest, IDisposable
         Assert.Equal(new[] { AppInfo.VersionString, AppInfo.BuildString }, JsonSerializer.Deserialize<string[]>(lines[0]));
         Assert.Equal("tanh(", JsonSerializer.Deserialize<Keyname[]>(lines[1]).Last().Commitment);
 
-        ((IMenuItemController)Navigation.RootPage.ToolbarItems.Single(item => item.Text == "Add")).Activate();
+        Toolbar("Add");
         Edit("", "");
         Assert.Equal(4, UserKeys.Count);
 
@@ -128,21 +132,21 @@ public class AppTests : PhoneTest, IDisposable
         Find<Button>(settings, button => button.Text == "Select").SendClicked();
         Assert.Contains("Input method picker: com.teldedor.math_keyboard chosen", $"{Printed}");
 
-        Assert.True(Find<RadioButton>(settings, radio => $"{radio.Value}" == "e").IsChecked);
-        Assert.True(Find<RadioButton>(settings, radio => $"{radio.Value}" == "2").IsChecked);
-        Find<RadioButton>(settings, radio => $"{radio.Value}" == "E").IsChecked = true;
-        Find<RadioButton>(settings, radio => $"{radio.Value}" == "6").IsChecked = true;
+        Assert.True(Radio("e").IsChecked);
+        Assert.True(Radio("2").IsChecked);
+        Radio("E").IsChecked = true;
+        Radio("6").IsChecked = true;
         Phone.OpenField("com.example.notes");
         Tap("E");
         Phone.LongPress("⇄");
         Tap("2");
         Assert.Equal(new[] { "F1", "F2" }, Names);
-        Find<RadioButton>(settings, radio => $"{radio.Value}" == "e").IsChecked = true;
-        Find<RadioButton>(settings, radio => $"{radio.Value}" == "2").IsChecked = true;
+        Radio("e").IsChecked = true;
+        Radio("2").IsChecked = true;
         Assert.Equal("E", Phone.Field.Text);
 
         Navigation.PopAsync();
-        ((IMenuItemController)Navigation.RootPage.ToolbarItems.Single(item => item.Text == "Settings")).Activate();
+        Toolbar("Settings");
         Assert.Equal("Settings", Top.Title);
     }
 
