@@ -117,10 +117,12 @@ public static class Phone
     /// <summary>The keys shown: those of the popup keyboard while it is open.</summary>
     public static IList<Keyboard.Key> Keys => (popup ?? View.Keyboard).Keys;
 
+    static Keyboard.Key KeyLabelled(string label) => Keys.FirstOrDefault(key => $"{key.Label}" == label);
+
     /// <summary>A tap on the key with this label, as Android's KeyboardView handles it; false if none is shown.</summary>
     public static bool Tap(string label)
     {
-        var key = Keys.FirstOrDefault(k => $"{k.Label}" == label);
+        var key = KeyLabelled(label);
         popup = null;
         if (key is null) return false;
         var listener = View.OnKeyboardActionListener;
@@ -135,7 +137,7 @@ public static class Phone
     /// <summary>A long press on the key with this label opens its popup keyboard, if it has one.</summary>
     public static bool LongPress(string label)
     {
-        var name = Keys.FirstOrDefault(k => $"{k.Label}" == label)?.Popup;
+        var name = KeyLabelled(label)?.Popup;
         popup = name is null ? null : new Keyboard(Android.Views.Resources.Read("xml", name));
         return popup is not null;
     }

@@ -31,8 +31,8 @@ public class AppTests : PhoneTest, IDisposable
     static void Edit(string label, string text)
     {
         Assert.Equal("Edit Key", Top.Title);
-        Find<Entry>(Top, _ => true).Text = label;
-        Find<Editor>(Top, _ => true).Text = text;
+        Find<Entry>(Top).Text = label;
+        Find<Editor>(Top).Text = text;
         Navigation.PopAsync();
     }
 
@@ -55,7 +55,7 @@ public class AppTests : PhoneTest, IDisposable
     {
         Navigation.PopAsync();
         Toolbar("Add");
-        Assert.Equal("", Find<Entry>(Top, _ => true).Text);
+        Assert.Equal("", Find<Entry>(Top).Text);
         Edit("tanh", "tanh(");
 
         Assert.Equal("tanh(", UserKeys.Last().Commitment);
@@ -176,7 +176,7 @@ public class AppTests : PhoneTest, IDisposable
     {
         foreach (var page in Navigation.Navigation.NavigationStack)
         {
-            var view = Find<AdMobView>(page, _ => true);
+            var view = Find<AdMobView>(page);
             var ad = (AdView)((AdMobRenderer)Platform.GetRenderer(view)).Control;
             Assert.Equal("ca-app-pub-0000000000000000/0000000000", ad.AdUnitId);
             Assert.Equal(ad.AdSize.Height, view.HeightRequest);

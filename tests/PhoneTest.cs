@@ -30,7 +30,8 @@ public abstract class PhoneTest
     protected static ListView KeyList => (ListView)((ContentPage)Navigation.RootPage).Content;
     protected static ObservableCollection<Keyname> UserKeys => (ObservableCollection<Keyname>)KeyList.ItemsSource;
 
-    protected static T Find<T>(Element root, Func<T, bool> match) => ((IElementController)root).Descendants().OfType<T>().First(match);
+    protected static T Find<T>(Element root, Func<T, bool> match = null) =>
+        ((IElementController)root).Descendants().OfType<T>().First(element => match?.Invoke(element) ?? true);
 
     /// <summary>The labels of the keyboard's named keys, which MutateKeys fills.</summary>
     protected static string[] Names => Phone.Keys.Where(key => key.Codes[0] is >= 0 and < 26).Select(key => $"{key.Label}").ToArray();
