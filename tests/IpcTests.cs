@@ -11,7 +11,7 @@ public class IpcTests : PhoneTest, IDisposable
     public void Dispose()
     {
         client.Send("ClearExtendedKeynames");
-        if (Phone.Bindings.Count > 0) client.Unbind();
+        client.Unbind();
     }
 
     static string[] LastPage()
@@ -38,14 +38,15 @@ public class IpcTests : PhoneTest, IDisposable
     }
 
     [Fact]
-    public void AddedNamesFollowTheBasicOnesUntilCleared()
+    public void AddedNamesFollowTheBasicOnesUntilClearedOrReplaced()
     {
         client.Bind();
-        client.Send("AddKeyNames", new[] { "sinh", "sinh(", "x²", "sq(", "odd" });
-        client.Send("AddKeyTexts", new[] { "cosh", "cosh(", null, "none" });
-        Assert.Equal(Keyname.BasicKeynames.Skip(33).Select(key => key.Label).Concat(new[] { "sinh", "x²", "cosh" }), LastPage());
-        Tap("sinh");
-        Assert.Equal("sinh(", Phone.Field.Text);
+        client.Send("AddKeyNames", new[] { "old", "old(" });
+        client.Send("AddKeyTexts", new[] { "sinh", "sinh(", "‴", "", "odd" });
+        client.Send("AddKeyNames", new[] { "cosh", "cosh(", null, "none" });
+        Assert.Equal(Keyname.BasicKeynames.Skip(33).Select(key => key.Label).Concat(new[] { "sinh", "‴", "cosh" }), LastPage());
+        Tap("sinh", "⧋", ")");
+        Assert.Equal("sinh()", Phone.Field.Text);
 
         client.Send("ClearExtendedKeynames");
         Assert.Equal("𝘻₁ǁ𝘻₂…", LastPage().Last());

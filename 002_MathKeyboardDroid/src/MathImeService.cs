@@ -192,10 +192,11 @@ namespace Math_Keyboard.Droid
                         var j = 0;
                         // j receives the symbol's position inside its group, and the label moves
                         // to the same position in the next group, wrapping from the last group to
-                        // the first. For example, '(' is at j = 0 in "()", so it becomes '{', then
-                        // '[', then '⌈', and so on.
+                        // the first, and within a shorter next group. For example, '(' is at j = 0
+                        // in "()", so it becomes '{', then '[', then '⌈', and so on; '‴' becomes ')'.
                         var i = shiftVariants.FindIndex(chars => (j = chars.IndexOf(label)) >= 0);
-                        SetLabel(obj, $"{shiftVariants[++i % shiftVariants.Count][j]}");
+                        var next = shiftVariants[++i % shiftVariants.Count];
+                        SetLabel(obj, $"{next[j % next.Length]}");
                     }
                     // Shift only relabels objects. Re-applying the current page pushes the changed
                     // Keyname labels onto the visible keys.

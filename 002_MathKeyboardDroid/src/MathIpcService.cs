@@ -60,6 +60,8 @@ namespace Math_Keyboard.Droid
                         break;
                     case MathIpcCommand.AddKeyNames:
                     case MathIpcCommand.AddKeyTexts:
+                        // AddKeyTexts resets: the extended names are cleared before its pairs are added.
+                        if ((MathIpcCommand)inMessage.What == MathIpcCommand.AddKeyTexts) MathImeService.ExtendedKeynames.Clear();
                         if (data != null)
                         {
                             for (int i = 0; i + 1 < data.Length; i += 2)

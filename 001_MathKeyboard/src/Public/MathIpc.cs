@@ -15,6 +15,7 @@ namespace Math_Keyboard.Public
 
         ClearExtendedKeynames,
         AddKeyNames,
+        /// <summary>Clears the extended key names, then adds the payload's pairs as AddKeyNames does.</summary>
         AddKeyTexts,
     }
 
@@ -22,6 +23,7 @@ namespace Math_Keyboard.Public
     {
         private readonly Context context;
         private readonly ServiceConnection serviceConnection = new ServiceConnection();
+        private bool bound;
 
         /// <summary>
         /// Create a new math IPC client assigned to the provided context.
@@ -39,7 +41,7 @@ namespace Math_Keyboard.Public
         public bool Bind()
         {
             Intent intent = new Intent().SetComponent(new ComponentName("com.teldedor.math_keyboard", "com.teldedor.MathIpcService"));
-            return context.BindService(intent, serviceConnection, Android.Content.Bind.AutoCreate);
+            return bound = context.BindService(intent, serviceConnection, Android.Content.Bind.AutoCreate);
         }
 
         /// <summary>
@@ -79,17 +81,18 @@ namespace Math_Keyboard.Public
         /// </summary>
         public void Unbind()
         {
-            // Only unbinds while a connection is live, so calling this before connecting, or after
-            // the service disconnected, does nothing.
-            if (serviceConnection.Messenger != null)
+            // Unbinds while a Bind succeeded and is not yet unbound, connected or not; otherwise
+            // this does nothing.
+            if (bound)
             {
                 context.UnbindService(serviceConnection);
+                bound = false;
             }
         }
 
         /// <summary>
         /// Holds the service messenger and clears it on disconnect, on binding death, and on a null
-        /// binding, so that Send and Unbind can tell when no service is reachable.
+        /// binding, so that Send can tell when no service is reachable.
         /// </summary>
         private class ServiceConnection : Java.Lang.Object, IServiceConnection
         {
