@@ -68,8 +68,8 @@ public class AppTests : PhoneTest, IDisposable
         Assert.Equal(4, UserKeys.Count);
 
         Phone.OpenField("com.example.notes");
-        Phone.LongPress("⇄");
-        Tap("2", "tanh");
+        Pick(2);
+        Tap("tanh");
         Assert.Equal("tanh(", Phone.Field.Text);
     }
 
@@ -138,8 +138,7 @@ public class AppTests : PhoneTest, IDisposable
         Radio("6").IsChecked = true;
         Phone.OpenField("com.example.notes");
         Tap("E");
-        Phone.LongPress("⇄");
-        Tap("2");
+        Pick(2);
         Assert.Equal(new[] { "F1", "F2" }, Names);
         Radio("e").IsChecked = true;
         Radio("2").IsChecked = true;

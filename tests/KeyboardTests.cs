@@ -12,12 +12,6 @@ public class KeyboardTests : PhoneTest
 
     public KeyboardTests() => Phone.OpenField("com.example.notes", "ab");
 
-    static void Pick(int position)
-    {
-        Assert.True(Phone.LongPress("⇄"));
-        Tap($"{position}");
-    }
-
     [Fact]
     public void NamedKeysCommitTheirTextAndPageThroughAllNames()
     {

@@ -37,4 +37,11 @@ public abstract class PhoneTest
     protected static string[] Names => Phone.Keys.Where(key => key.Codes[0] is >= 0 and < 26).Select(key => $"{key.Label}").ToArray();
 
     protected static void Tap(params string[] labels) => Assert.All(labels, label => Assert.True(Phone.Tap(label), label));
+
+    /// <summary>Picks a layout by its position in the layout key's popup.</summary>
+    protected static void Pick(int position)
+    {
+        Assert.True(Phone.LongPress("⇄"));
+        Tap($"{position}");
+    }
 }
