@@ -122,28 +122,28 @@ namespace Math_Keyboard.Droid
             var keyboard = new Keyboard(this, keyboardLayouts.ElementAt(layoutIndex).Value.Layout());
             keyboardView!.Keyboard = keyboard;
             keyboardKeys = keyboard.Keys;
-            // Code 33 marks the exponent key. Its label comes from the ExponentPrefix preference,
-            // "e" by default.
-            var exp = keyboardKeys.LastOrDefault(key => key.Codes![0] == 33);       //Exponent key
+            // The E key code marks the exponent key. Its label comes from the ExponentPrefix
+            // preference, "e" by default.
+            var exp = keyboardKeys.LastOrDefault(key => key.Codes![0] == (int)Keycode.E);       //Exponent key
             var variants = string.Concat(shiftVariants);
 
             if (exp is not null) exp.Label = new Java.Lang.String(ExponentPrefix);
 
             //Space key
             if (Build.VERSION.SdkInt >= BuildVersionCodes.P)
-                keyboardKeys.Last(key => key.Codes![0] == 62).Label = new Java.Lang.String("⎵");
+                keyboardKeys.Last(key => key.Codes![0] == (int)Keycode.Space).Label = new Java.Lang.String("⎵");
 
             //Return key
             if (Build.VERSION.SdkInt >= BuildVersionCodes.P) 
-                keyboardKeys.Last(key => key.Codes![0] == 160).Label = new Java.Lang.String("⏎");
+                keyboardKeys.Last(key => key.Codes![0] == (int)Keycode.NumpadEnter).Label = new Java.Lang.String("⏎");
 
             //BackSpace key
             if (Build.VERSION.SdkInt >= BuildVersionCodes.P) 
-                keyboardKeys.Last(key => key.Codes![0] == 67).Label = new Java.Lang.String("⌫");
+                keyboardKeys.Last(key => key.Codes![0] == (int)Keycode.Del).Label = new Java.Lang.String("⌫");
 
             //Shift key
             if (Build.VERSION.SdkInt >= BuildVersionCodes.P) 
-                keyboardKeys.Last(key => key.Codes![0] == 60).Label = new Java.Lang.String("⧋");
+                keyboardKeys.Last(key => key.Codes![0] == (int)Keycode.ShiftRight).Label = new Java.Lang.String("⧋");
 
             //Named keys (they will change with shift or layout)
             mutableKeys = keyboardKeys.Where(key => key.Codes![0] < 26).ToArray();
@@ -235,11 +235,11 @@ namespace Math_Keyboard.Droid
                         // Negative key codes pick a layout by its 1-based position. An index
                         // beyond the current layouts is tried only if it is within
                         // AdditionalCharacters and a refreshed purchase query yields enough
-                        // layouts. Otherwise the key with code 95 loses its label instead of
+                        // layouts. Otherwise the SwitchCharset key loses its label instead of
                         // switching.
                         if (pressed > keyboardLayouts.Count &&
                             (pressed > AdditionalCharacters.Count || pressed > await RenewPurchasesAsync()))
-                            keyboardKeys!.Last(key => key.Codes![0] == 95).Label = null;
+                            keyboardKeys!.Last(key => key.Codes![0] == (int)Keycode.SwitchCharset).Label = null;
                         else
                         {
                             layoutIndex = pressed - 1;

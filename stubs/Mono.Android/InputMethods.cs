@@ -14,7 +14,7 @@ using Java.Lang;
 
 namespace Android.Views
 {
-    public enum Keycode { ShiftRight = 60, Del = 67, PageUp = 92, PageDown = 93, SwitchCharset = 95, Settings = 176 }
+    public enum Keycode { E = 33, ShiftRight = 60, Space = 62, Del = 67, PageUp = 92, PageDown = 93, SwitchCharset = 95, NumpadEnter = 160, Settings = 176 }
 
     public class View : Java.Lang.Object
     {
