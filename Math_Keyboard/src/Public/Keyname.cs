@@ -38,7 +38,7 @@ namespace Math_Keyboard.Public
           => this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
-    //Data of Ordinary "Math_Keyboard" effection
+    //Data of the basic "Math_Keyboard" keys
     public partial class Keyname
     {
         /// <summary>
