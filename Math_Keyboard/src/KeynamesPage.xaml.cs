@@ -80,11 +80,7 @@ namespace Math_Keyboard
 			currentKeyname = new Keyname();
 			oldJsonText = JsonSerializer.Serialize(currentKeyname);
 
-			KeynameEntryPage keynameEntryPage = new KeynameEntryPage
-			{
-				BindingContext = currentKeyname
-			};
-			await Navigation.PushAsync(keynameEntryPage);
+			await Navigation.PushAsync(new KeynameEntryPage { BindingContext = currentKeyname });
 		}
 
 		async void OnItemSelected(object sender, SelectedItemChangedEventArgs eventArgs)
@@ -96,11 +92,7 @@ namespace Math_Keyboard
 				currentKeyname = keyname;
 				oldJsonText = JsonSerializer.Serialize(currentKeyname);
 
-				KeynameEntryPage keynameEntryPage = new KeynameEntryPage
-				{
-					BindingContext = currentKeyname
-				};
-				await Navigation.PushAsync(keynameEntryPage);
+				await Navigation.PushAsync(new KeynameEntryPage { BindingContext = currentKeyname });
 			}
 			((ListView)sender).SelectedItem = null;
 		}
