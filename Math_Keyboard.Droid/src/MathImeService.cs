@@ -61,12 +61,12 @@ namespace Math_Keyboard.Droid
         {
             // A file left in the Personal folder is moved to the app data directory when the two
             // paths differ.
-            string backup = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "UserKeys.json");
+            string personalFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "UserKeys.json");
             string backingFile = Path.Combine(FileSystem.AppDataDirectory, "UserKeys.json");
-            if (backingFile != backup && File.Exists(backup))
+            if (backingFile != personalFile && File.Exists(personalFile))
             {
-                File.Copy(backup, backingFile, true);
-                File.Delete(backup);
+                File.Copy(personalFile, backingFile, true);
+                File.Delete(personalFile);
             }
             if (File.Exists(backingFile))
             {
