@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Android.BillingClient.Api;
+using Android.Views;
 using Math_Keyboard.Droid;
 using Math_Keyboard.Public;
 using Xunit;
@@ -65,8 +66,8 @@ public class KeyboardTests : PhoneTest
     [Fact]
     public void LayoutKeyShowsTheNextNameWhilePressedAndGoesRoundTheFreeLayouts()
     {
-        ((Android.InputMethodServices.KeyboardView.IOnKeyboardActionListener)Phone.InputMethod).OnPress(Android.Views.Keycode.SwitchCharset);
-        Assert.Equal("User", $"{Phone.Keys.Single(key => key.Codes[0] == 95).Label}");
+        ((Android.InputMethodServices.KeyboardView.IOnKeyboardActionListener)Phone.InputMethod).OnPress(Keycode.SwitchCharset);
+        Assert.Equal("User", $"{Phone.Keys.Single(key => key.Codes[0] == (int)Keycode.SwitchCharset).Label}");
 
         foreach (var (label, first) in new[] { ("User", "F1"), ("⇄", "A"), ("⇄", "!"), ("⇄", Basic[0]) })
         {
